@@ -1,0 +1,26 @@
+using System;
+
+namespace Pririrex.Dialogs
+{
+    /// <summary>
+    /// Each setter returns the alert so calls can be chained before Show.
+    /// </summary>
+    public interface IAlert : IDisposable
+    {
+        IAlert SetTitle(string title);
+
+        IAlert SetMessage(string message);
+
+        IAlert SetPositiveButton(string label, Dialogs.AlertButtonAction action = null);
+
+        IAlert SetNegativeButton(string label, Dialogs.AlertButtonAction action = null);
+
+        IAlert SetNeutralButton(string label, Dialogs.AlertButtonAction action = null);
+
+        IAlert SetCancelable(bool cancelable);
+    
+        void Show();
+        
+        void Dismiss();
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelneNix
+{
+    public interface IUpdateManager
+    {
+        void CheckForNewVersion();
+    }
+}

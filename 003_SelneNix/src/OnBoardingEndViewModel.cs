@@ -1,0 +1,17 @@
+using ReactiveUI;
+
+namespace SelneNix
+{
+    public class OnBoardingEndViewModel : ReactiveObject, ISupportsActivation
+    {
+        public ViewModelActivator Activator { get; } = new ViewModelActivator();
+
+        public OnBoardingEndViewModel()
+        {
+
+            // Only records the screen view for analytics.
+            FirebaseHelper.TrackScreen("OnBoardingEnd");
+
+        }
+    }
+}

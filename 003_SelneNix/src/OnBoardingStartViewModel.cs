@@ -1,0 +1,18 @@
+using System;
+using ReactiveUI;
+
+namespace SelneNix
+{
+    public class OnBoardingStartViewModel : ReactiveObject, ISupportsActivation
+    {
+        public ViewModelActivator Activator { get; } = new ViewModelActivator();
+
+        public OnBoardingStartViewModel()
+        {
+
+            // Only records the screen view for analytics.
+            FirebaseHelper.TrackScreen("OnBoardingStart");
+
+        }
+    }
+}
