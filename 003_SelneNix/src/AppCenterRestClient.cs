@@ -21,7 +21,7 @@ namespace SelneNix
         /// </summary>
         public AppCenterRestClient(AppPlatform appPlatform)
         {
-            Api = RestService.For<IAppCenterApi>("https://api.appcenter.ms/v0.1");
+            Api = RestService.For<IAppCenterApi>(App.AppCenterApiUrl, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             apiToken = "YOUR_APPCENTER_API_TOKEN";
             switch (appPlatform)
             {

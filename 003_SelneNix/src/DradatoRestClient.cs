@@ -40,7 +40,7 @@ namespace SelneNix
             var clientHandler = Locator.Current.GetService<HttpMessageHandler>();
             client = new HttpClient(clientHandler)
             {
-                BaseAddress = new Uri("https://api.homecare.example/api")
+                BaseAddress = new Uri(App.SelneNixApiUrl)
             };
             client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
             client.DefaultRequestHeaders.AcceptEncoding.Add(new System.Net.Http.Headers.StringWithQualityHeaderValue("gzip"));
@@ -52,7 +52,7 @@ namespace SelneNix
 
             api = RestService.For<ISelneNixApi>(client, new RefitSettings
             {
-                JsonSerializerSettings = App.DefaultJsonSerializerSettings()
+                ContentSerializer = new NewtonsoftJsonContentSerializer(App.DefaultJsonSerializerSettings())
             });
         }
 

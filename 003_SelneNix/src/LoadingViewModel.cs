@@ -7,7 +7,7 @@ using Splat;
 
 namespace SelneNix
 {
-    public class LoadingViewModel : ReactiveObject, ISupportsActivation
+    public class LoadingViewModel : ReactiveObject, IActivatableViewModel
     {
         private readonly ISelneNixRestClient restClient;
 

@@ -1,10 +1,11 @@
 using System;
+using System.Reactive.Disposables;
 using ReactiveUI;
 using Splat;
 
 namespace SelneNix
 {
-    public class MainViewModel : ReactiveObject, ISupportsActivation
+    public class MainViewModel : ReactiveObject, IActivatableViewModel
     {
         public ViewModelActivator Activator { get; } = new ViewModelActivator();
 
@@ -12,7 +13,7 @@ namespace SelneNix
         {
 
             // Notifications are checked on every activation, not once per instance.
-            this.WhenActivated(d =>
+            this.WhenActivated((CompositeDisposable d) =>
             {
                 Splat.Locator.Current.GetService<INotificationManager>().CheckForNotifications();
             });

@@ -7,7 +7,7 @@ using Splat;
 
 namespace SelneNix
 {
-    public class MenuViewModel : ReactiveObject, ISupportsActivation
+    public class MenuViewModel : ReactiveObject, IActivatableViewModel
     {
         private readonly IUriService uriService;
         private readonly IRemoteConfigService remoteConfig;

@@ -9,7 +9,7 @@ using Splat;
 
 namespace SelneNix
 {
-    public class NotificationViewModel : ReactiveObject, ISupportsActivation
+    public class NotificationViewModel : ReactiveObject, IActivatableViewModel
     {
         private readonly ISelneNixRestClient restClient;
         private readonly IPushNotificationService notificationService;

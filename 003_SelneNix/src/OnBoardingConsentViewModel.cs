@@ -3,7 +3,7 @@ using Splat;
 
 namespace SelneNix
 {
-    public class OnBoardingConsentViewModel : ReactiveObject, ISupportsActivation
+    public class OnBoardingConsentViewModel : ReactiveObject, IActivatableViewModel
     {
         private readonly IRemoteConfigService remoteConfig;
 

@@ -2,7 +2,7 @@ using ReactiveUI;
 
 namespace SelneNix
 {
-    public class OnBoardingEndViewModel : ReactiveObject, ISupportsActivation
+    public class OnBoardingEndViewModel : ReactiveObject, IActivatableViewModel
     {
         public ViewModelActivator Activator { get; } = new ViewModelActivator();
 

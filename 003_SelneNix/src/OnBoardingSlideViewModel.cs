@@ -7,7 +7,7 @@ using Splat;
 
 namespace SelneNix
 {
-    public class OnBoardingSlideViewModel : ReactiveObject, ISupportsActivation
+    public class OnBoardingSlideViewModel : ReactiveObject, IActivatableViewModel
     {
         private readonly IRemoteConfigService remoteConfig;
         private readonly ISelneNixRestClient restClient;

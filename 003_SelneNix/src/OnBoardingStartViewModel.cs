@@ -3,7 +3,7 @@ using ReactiveUI;
 
 namespace SelneNix
 {
-    public class OnBoardingStartViewModel : ReactiveObject, ISupportsActivation
+    public class OnBoardingStartViewModel : ReactiveObject, IActivatableViewModel
     {
         public ViewModelActivator Activator { get; } = new ViewModelActivator();
 

@@ -7,7 +7,7 @@ using Splat;
 
 namespace SelneNix
 {
-    public class OnBoardingViewModel : ReactiveObject, ISupportsActivation
+    public class OnBoardingViewModel : ReactiveObject, IActivatableViewModel
     {
         private readonly ISelneNixRestClient restClient;
 

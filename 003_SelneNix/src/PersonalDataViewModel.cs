@@ -12,7 +12,7 @@ using Splat;
 namespace SelneNix
 {
 
-    public class PersonalDataViewModel : ReactiveObject, ISupportsActivation
+    public class PersonalDataViewModel : ReactiveObject, IActivatableViewModel
     {
         public ViewModelActivator Activator { get; } = new ViewModelActivator();
 
@@ -123,7 +123,7 @@ namespace SelneNix
                 vm => vm.NameError,
                 vm => vm.PostalCodeError,
                 (a, b, c) => string.IsNullOrEmpty(a) && string.IsNullOrEmpty(b) && string.IsNullOrEmpty(c))
-                    .ToProperty(this, vm => vm.CanUpdate, false);
+                    .ToProperty(this, vm => vm.CanUpdate, initialValue: false);
 
             UpdateProfile = ReactiveCommand.CreateFromObservable(
                 (PostUserProfileUpdate postUserProfile) =>

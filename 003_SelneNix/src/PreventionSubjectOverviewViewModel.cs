@@ -15,7 +15,7 @@ namespace SelneNix
     /// and finished lists, and builds progress labels from remote configuration texts while
     /// activated.
     /// </summary>
-    public class PreventionSubjectOverviewViewModel : ReactiveObject, ISupportsActivation
+    public class PreventionSubjectOverviewViewModel : ReactiveObject, IActivatableViewModel
     {
         public readonly PreventionSubjectViewModel PreventionSubjectViewModel;
         private ObservableAsPropertyHelper<string> _finishedStepsLabel;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using ReactiveUI;
@@ -43,5 +44,11 @@ namespace SelneNix
         /// </summary>
         [JsonProperty("subjectsProgress")]
         public List<PreventionSubjectProgress> PreventionSubjectProgress { get; set; }
+
+        public string GetFullName() => Join(FirstName, Infix, LastName);
+
+        public string GetAddress() => Join(PostalCode, HouseNumber);
+
+        private static string Join(params string[] parts) => string.Join(" ", parts.Where(part => !string.IsNullOrWhiteSpace(part)));
     }
 }
