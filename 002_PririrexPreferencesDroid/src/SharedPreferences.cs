@@ -41,9 +41,8 @@ namespace Pririrex.Preferences.Droid
         public double GetDouble(String key)
         {
             var preferences = context.GetSharedPreferences(domain, FileCreationMode.Private);
-            // Stored as a long, so any fractional part is lost and values outside the long range
-            // do not round-trip; a missing key reads as 0.
-            return preferences.GetLong(key, 0);
+            // Stored as the long holding the double's bits; a missing key reads as 0.
+            return BitConverter.Int64BitsToDouble(preferences.GetLong(key, 0));
         }
 
         public void SetDouble(String key, double value)
@@ -51,8 +50,8 @@ namespace Pririrex.Preferences.Droid
             var preferences = context.GetSharedPreferences(domain, FileCreationMode.Private);
             var editor = preferences.Edit();
             editor.Remove(key);
-            // The cast truncates toward zero, e.g. 2.75 is stored as 2 and -2.75 as -2.
-            editor.PutLong(key, (long)value);
+            // The double's bits are kept in a long, so the value round-trips exactly.
+            editor.PutLong(key, BitConverter.DoubleToInt64Bits(value));
             editor.Commit();
         }
 

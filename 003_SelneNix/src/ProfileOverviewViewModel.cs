@@ -67,6 +67,11 @@ namespace SelneNix
 
             this.WhenActivated((CompositeDisposable d) =>
             {
+                // The profile (header, progress) is fetched again each time the overview shows.
+                Observable.Return(Unit.Default)
+                    .InvokeCommand(ProfileManager.Instance.RegisterOrRefreshProfile)
+                    .DisposeWith(d);
+
                 // Until the user has seen it, the message asking to accept notifications opens.
                 Observable.Return(Unit.Default)
                     .Where(_ => !securePreferences.SeenAcceptNotificationMessage)

@@ -92,7 +92,7 @@ namespace SelneNix.Droid
 
         private void CallButtonLinearLayoutClick(EventArgs e)
         {
-            FirebaseHelper.TrackEvent(FirebaseEventName.MenuItemSelected, "", "phone");
+            FirebaseHelper.TrackEvent(FirebaseEventName.Contact, "", "phone");
 
             var callIntent = new Intent(Intent.ActionDial, Android.Net.Uri.Parse("tel:" + ViewModel.SupportPhoneNumber));
             // NewTask with ClearTask starts the dialer in its own fresh task, apart from this
@@ -103,7 +103,7 @@ namespace SelneNix.Droid
 
         private void EmailButtonLinearLayoutClick(EventArgs e)
         {
-            FirebaseHelper.TrackEvent(FirebaseEventName.MenuItemSelected, "", "email");
+            FirebaseHelper.TrackEvent(FirebaseEventName.Contact, "", "email");
 
             Intent intent = new Intent(Intent.ActionSend);
             intent.SetType("text/plain");
@@ -119,7 +119,7 @@ namespace SelneNix.Droid
 
         private void WhatsappButtonLinearLayoutClick(EventArgs e)
         {
-            FirebaseHelper.TrackEvent(FirebaseEventName.MenuItemSelected, "", "whatsapp");
+            FirebaseHelper.TrackEvent(FirebaseEventName.Contact, "", "whatsapp");
 
             try
             {

@@ -5,7 +5,6 @@ using Android.Support.V4.App;
 using Android.Views;
 using Newtonsoft.Json;
 using ReactiveUI.AndroidSupport;
-using SelneNix.Droid.UI.Components;
 using System;
 
 namespace SelneNix.Droid

@@ -13,6 +13,7 @@ using FFImageLoading.Transformations;
 using System.Reactive.Linq;
 using System.Reactive.Disposables;
 using FFImageLoading;
+using Android.Super.Droid.Extensions;
 
 namespace SelneNix.Droid
 {
@@ -36,6 +37,8 @@ namespace SelneNix.Droid
         public RecyclerView FinishedPreventionSubjectStepRecyclerView { get; set; }
         public FrameLayout ThemeFrameLayout { get; set; }
         public FFImageLoading.Views.ImageViewAsync ThemeImageView { get; set; }
+        public Button PersonalizeButton { get; set; }
+        public TextView BannerTextView { get; set; }
 
         PreventionSubjectStepAdapter _openPreventionSubjectStepAdapter;
         public PreventionSubjectStepAdapter OpenPreventionSubjectStepAdapter
@@ -122,6 +125,10 @@ namespace SelneNix.Droid
                 this.OneWayBind(ViewModel, vm => vm.FinishedStepsLabel, f => f.FinishedStepsTextView.Text).DisposeWith(d);
                 this.OneWayBind(ViewModel, vm => vm.OthersStepsLabel, f => f.OthersStepsTextView.Text).DisposeWith(d);
                 this.OneWayBind(ViewModel, vm => vm.Progress.Progress, f => f.ProgressBar.Progress).DisposeWith(d);
+                this.OneWayBind(ViewModel, vm => vm.PersonalizeButtonText, f => f.PersonalizeButton.Text).DisposeWith(d);
+                this.BindCommand(ViewModel, vm => vm.StartPreventionSubject, f => f.PersonalizeButton, vm => vm.PreventionSubjectViewModel.PreventionSubject, nameof(PersonalizeButton.Click)).DisposeWith(d);
+                this.OneWayBind(ViewModel, vm => vm.BannerLabel, f => f.BannerTextView.Text).DisposeWith(d);
+                this.OneWayBind(ViewModel, vm => vm.ShowBanner, f => f.BannerTextView.Visibility, show => show ? ViewStates.Visible : ViewStates.Gone).DisposeWith(d);
                 // The icon is drawn only when a URL is present. The circular background is sized
                 // from the frame's layout width, so that width must be a fixed size in the layout
                 // rather than a match or wrap constant.
@@ -194,8 +201,8 @@ namespace SelneNix.Droid
             FinishedPreventionSubjectStepAdapter.ItemClick += OnItemFinishedStepsClick;
             OpenPreventionSubjectStepAdapter.ItemClick += OnItemOpenStepsClick;
             // Analytics are sent on every resume, not only on first display.
-            FirebaseHelper.TrackThemeEvent(FirebaseEventName.ThemeClick, ViewModel.PreventionSubjectViewModel.PreventionSubject.Id);
-            FirebaseHelper.TrackScreen(Screen.PreventionSubject, "PreventionSubjectActivity");
+            FirebaseHelper.TrackThemeEvent(FirebaseEventName.ThemeViewed, ViewModel.PreventionSubjectViewModel.PreventionSubject.Id);
+            FirebaseHelper.TrackScreen(Screen.PreventionSubjectOverview, "PreventionSubjectActivity");
         }
 
         public override void OnPause()

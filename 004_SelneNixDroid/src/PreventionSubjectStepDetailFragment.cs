@@ -7,7 +7,7 @@ using FFImageLoading;
 using Newtonsoft.Json;
 using ReactiveUI;
 using ReactiveUI.AndroidSupport;
-using SelneNix.Core;
+using Android.Super.Droid.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -144,8 +144,8 @@ namespace SelneNix.Droid
             PreventionSubjectStepActionAdapter.ItemClick += OnPreventionSubjectStepActionClick;
             // The step display and screen view are reported on every resume, including a return
             // from another screen, not just once per creation.
-            FirebaseHelper.TrackStepEvent(FirebaseEventName.PreventionSubjectStepDisplay, PreventionSubject.Id, PreventionSubjectStep.Id);
-            FirebaseHelper.TrackScreen(Screen.PreventionSubjectStepDetail, $"{nameof(PreventionSubjectStepDetailFragment)}");
+            FirebaseHelper.TrackStepEvent(FirebaseEventName.StepViewed, PreventionSubject.Id, PreventionSubjectStep.Id);
+            FirebaseHelper.TrackScreen(Screen.PreventionSubjectStep, $"{nameof(PreventionSubjectStepDetailFragment)}");
         }
 
         public override void OnPause()
@@ -196,7 +196,7 @@ namespace SelneNix.Droid
         {
             Activity.OnBackPressed();
         }
-        private Task ShowScheduleSheet(InteractionContext<Unit, DateTime> context)
+        private Task ShowScheduleSheet(IInteractionContext<Unit, DateTime> context)
         {
             var tcs = new TaskCompletionSource<Unit>();
             var alertDialog = new Android.Support.V7.App.AlertDialog.Builder(Activity)

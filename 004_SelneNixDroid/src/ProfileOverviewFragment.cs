@@ -184,7 +184,7 @@ namespace SelneNix.Droid
 
             ProfileDetailsLinearLayout.Click += OnProfileDetailsClick;
 
-            FirebaseHelper.TrackScreen(Screen.ProfileOverview);
+            FirebaseHelper.TrackScreen(Screen.Profile);
         }
 
         public override void OnPause()
@@ -196,7 +196,7 @@ namespace SelneNix.Droid
 			ProfileDetailsLinearLayout.Click -= OnProfileDetailsClick;
         }
 
-        private void HandleOpenNotificationMessage(InteractionContext<Unit, Unit> context)
+        private void HandleOpenNotificationMessage(IInteractionContext<Unit, Unit> context)
         {
             StartActivity(new Intent(Activity, typeof(NotificationActivity)));
 

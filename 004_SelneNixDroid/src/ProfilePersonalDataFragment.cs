@@ -51,16 +51,18 @@ namespace SelneNix.Droid
                 this.WhenAnyValue(v => v.ViewModel.DataList)
                     .Where(dataList => dataList != null)
                     .Select(dataList => Adapter = new PersonalDataAdapter(dataList))
-                    .BindTo(this, v => v.PersonalDataRecyclerView.Adapter)
+                    .Subscribe(adapter => PersonalDataRecyclerView.SetAdapter(adapter))
                     .DisposeWith(d);
 
-                // The button's Enabled state follows FabEnabled on every change.
-                this.WhenAnyValue(v => v.ViewModel.FabEnabled)
+                // The button's Enabled state follows CanUpdate on every change.
+                this.WhenAnyValue(v => v.ViewModel.CanUpdate)
                     .Subscribe(fabEnabled => { UpdateProfileButton.Enabled = fabEnabled; })
                     .DisposeWith(d);
 
-                // Clicking the update button executes FabButtonClick.
-                this.BindCommand(ViewModel, vm => vm.FabButtonClick, v => v.UpdateProfileButton, nameof(UpdateProfileButton.Click));
+                // Clicking the update button executes UpdateProfile.
+                this.BindCommand(ViewModel, vm => vm.UpdateProfile, v => v.UpdateProfileButton, nameof(UpdateProfileButton.Click));
+
+                this.Bind(ViewModel, vm => vm.NotificationsEnabled, v => v.NotificationSwitch.Checked).DisposeWith(d);
 
                 PrivacyTextView
                     .Events().Click
@@ -96,7 +98,7 @@ namespace SelneNix.Droid
         {
             base.OnResume();
             (Activity as MainActivity).InvalidateOptionsMenu();
-            FirebaseHelper.TrackScreen(Screen.Notifications);
+            FirebaseHelper.TrackScreen(Screen.PersonalData);
             // List change notifications are on only while the fragment is resumed and switched off
             // again in OnPause. This assumes DataList is non-null by then.
             ViewModel.DataList.ChangeTrackingEnabled = true;

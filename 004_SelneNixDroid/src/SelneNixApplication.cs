@@ -87,23 +87,23 @@ namespace SelneNix.Droid
             base.OnTrimMemory(level);
         }
 
-        public void OnActivityCreated(@global::Android.App.Activity activity, Bundle savedInstanceState) => CrossCurrentActivity.Current.Activity = activity;
+        public void OnActivityCreated(global::Android.App.Activity activity, Bundle savedInstanceState) => CrossCurrentActivity.Current.Activity = activity;
 
-        public void OnActivityDestroyed(@global::Android.App.Activity activity)
+        public void OnActivityDestroyed(global::Android.App.Activity activity)
         {
         }
 
-        public void OnActivityPaused(@global::Android.App.Activity activity)
+        public void OnActivityPaused(global::Android.App.Activity activity)
         {
         }
 
-        public void OnActivityResumed(@global::Android.App.Activity activity) => CrossCurrentActivity.Current.Activity = activity;
+        public void OnActivityResumed(global::Android.App.Activity activity) => CrossCurrentActivity.Current.Activity = activity;
 
-        public void OnActivitySaveInstanceState(@global::Android.App.Activity activity, Bundle outState)
+        public void OnActivitySaveInstanceState(global::Android.App.Activity activity, Bundle outState)
         {
         }
 
-        public void OnActivityStarted(@global::Android.App.Activity activity)
+        public void OnActivityStarted(global::Android.App.Activity activity)
         {
             // Updating the current activity on create, start and resume keeps the launch context
             // pointing at the foreground activity.
@@ -153,24 +153,24 @@ namespace SelneNix.Droid
             }
         }
 
-        public void OnActivityStopped(@global::Android.App.Activity activity)
+        public void OnActivityStopped(global::Android.App.Activity activity)
         {
         }
 
-        void HandleOpenPreventionSubject(InteractionContext<PreventionSubject, Unit> context)
+        void HandleOpenPreventionSubject(IInteractionContext<PreventionSubject, Unit> context)
         {
             PreventionSubjectActivity.Launch(CrossCurrentActivity.Current.Activity, context.Input);
             // ReactiveUI treats an interaction whose handler sets no output as unhandled.
             context.SetOutput(Unit.Default);
         }
 
-        void HandleOpenPreventionSubjectStep(InteractionContext<(PreventionSubject subject, PreventionSubjectStep step), Unit> context)
+        void HandleOpenPreventionSubjectStep(IInteractionContext<(PreventionSubject subject, PreventionSubjectStep step), Unit> context)
         {
             PreventionSubjectActivity.Launch(CrossCurrentActivity.Current.Activity, context.Input.subject, context.Input.step);
             context.SetOutput(Unit.Default);
         }
 
-        void HandleOpenTool(InteractionContext<int, Unit> context)
+        void HandleOpenTool(IInteractionContext<int, Unit> context)
         {
             var restClient = Locator.Current.GetService<ISelneNixRestClient>();
 
