@@ -10,7 +10,6 @@ namespace SelneNix
         public string GenerateString() =>
             "<!DOCTYPE html><html><head><meta charset=\"utf-8\">"
             + "<meta name=\"viewport\" content=\"width=device-width, initial-scale=1\">"
-            + "<style>body{font-family:sans-serif;font-size:16px;line-height:1.5;color:#333;margin:0;padding:0 16px;}img{max-width:100%;}</style>"
-            + "</head><body>" + Model + "</body></html>";
+            + "</head><body style=\"font-family:sans-serif;font-size:16px;line-height:1.5;color:#333;margin:0;padding:0 16px\">" + Model + "</body></html>";
     }
 }

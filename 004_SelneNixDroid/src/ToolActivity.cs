@@ -14,7 +14,7 @@ using Toolbar = Android.Support.V7.Widget.Toolbar;
 namespace SelneNix.Droid
 {
     /// <summary>
-    /// One prevention tool: title, image, description and a button opening the tool's link.
+    /// One prevention tool: title, image, description and a button opening the tool's link (hidden when it has none).
     /// </summary>
     [Activity(Theme = "@style/Theme.SelneNix", ParentActivity = typeof(MainActivity))]
     public class ToolActivity : BaseActivity<PreventionToolViewModel>
@@ -46,6 +46,7 @@ namespace SelneNix.Droid
             SetContentView(Resource.Layout.activity_tool);
             this.WireUpControlsLocal();
             ToolbarTitle.Text = "Tool";
+            LinkButton.Visibility = string.IsNullOrEmpty(ViewModel.Url) ? ViewStates.Gone : ViewStates.Visible;
 
             SetSupportActionBar(Toolbar);
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);

@@ -110,7 +110,27 @@ namespace Plugin.CurrentActivity
 
 namespace Xamarin.Android.Net
 {
-    public class AndroidClientHandler : HttpClientHandler { }
+    /// <summary>
+    /// Plain HttpClientHandler; counts the requests in flight so the device stand-in can wait for them.
+    /// </summary>
+    public class AndroidClientHandler : HttpClientHandler
+    {
+        private static int inFlight;
+        public static int InFlight => inFlight;
+
+        protected override async System.Threading.Tasks.Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, System.Threading.CancellationToken cancellationToken)
+        {
+            System.Threading.Interlocked.Increment(ref inFlight);
+            try
+            {
+                return await base.SendAsync(request, cancellationToken);
+            }
+            finally
+            {
+                System.Threading.Interlocked.Decrement(ref inFlight);
+            }
+        }
+    }
 }
 
 namespace Firebase

@@ -102,14 +102,22 @@ namespace SelneNix.Device
         }
 
         /// <summary>
-        /// Runs the action, then the main looper until the app has settled; a crash is printed.
+        /// Runs the action, then the main looper until the app has settled (no work for a while and
+        /// no request in flight); a crash is printed.
         /// </summary>
         private static void Do(Action action)
         {
             try
             {
                 action();
-                Looper.MainLooper.RunUntilIdle(TimeSpan.FromMilliseconds(400), TimeSpan.FromSeconds(3));
+                var deadline = DateTime.UtcNow.AddSeconds(20);
+                bool busy;
+                do
+                {
+                    busy = Xamarin.Android.Net.AndroidClientHandler.InFlight > 0;
+                    Looper.MainLooper.RunUntilIdle(TimeSpan.FromMilliseconds(400), TimeSpan.FromSeconds(3));
+                }
+                while ((busy || Xamarin.Android.Net.AndroidClientHandler.InFlight > 0) && DateTime.UtcNow < deadline);
             }
             catch (Exception exception)
             {

@@ -1,0 +1,55 @@
+using System.Linq;
+using Xunit;
+
+namespace SelneNix.Droid.Tests
+{
+    public class StartAndOnboardingTests
+    {
+        [Fact]
+        public void FirstStartOnboardsAndLaterStartsOpenTheMainScreen()
+        {
+            using var phone = new Phone();
+
+            var first = phone.Run(Phone.Onboarding);
+            Assert.StartsWith("== OnBoardingActivity", first.Split("\n").First(line => line.StartsWith("==")));
+            Assert.Contains("[HUD] Laden... (shown, now closed)", first);
+            Assert.Contains("== NotificationActivity", Phone.Last(first));
+
+            var later = phone.Run();
+            Assert.StartsWith("== MainActivity", later.Split("\n").First(line => line.StartsWith("==")));
+            Assert.Contains("NameTextView TextView \"Jan\"", later);
+        }
+
+        [Fact]
+        public void SlidesValidateTheirFieldAndConsentEnablesNext()
+        {
+            using var phone = new Phone();
+
+            var output = phone.Run("tap StartButton", "type InputEditText J", "tap NextButton", "type InputEditText Jan", "tap NextButton",
+                "type InputEditText jan@", "type InputEditText jan@example.nl", "tap NextButton", "tap NextButton", "check ComplianceCheckBox");
+            var screens = output.Split("\n> ");
+
+            Assert.Contains("error \"Naam is verplicht\"", screens[1]);
+            Assert.Contains("NextButton Button \"Volgende\" (disabled)", screens[1]);
+            Assert.Contains("error \"Naam moet minimaal 2 karakters zijn\"", screens[2]);
+            Assert.Contains("(NextButton is disabled)", screens[3]);
+            Assert.DoesNotContain("(disabled)", screens[4]);
+            Assert.Contains("error \"E-mailadres is verplicht\"", screens[5]);
+            Assert.Contains("error \"Ongeldig e-mailadres\"", screens[6]);
+            Assert.Contains("ComplianceCheckBox CheckBox \"Ik ga akkoord met het privacyreglement\" [ ]", screens[8]);
+            Assert.Contains("(NextButton is disabled)", screens[9]);
+            Assert.DoesNotContain("(disabled)", screens[10]);
+        }
+
+        [Fact]
+        public void FailedRegistrationAsksForTheRequiredFields()
+        {
+            using var phone = new Phone { ApiUrl = "http://127.0.0.1:9" };
+
+            var output = phone.Run(Phone.Onboarding);
+
+            Assert.Contains("[HUD] Vul alle verplichte velden in.", Phone.Last(output));
+            Assert.StartsWith("== OnBoardingActivity", Phone.Last(output));
+        }
+    }
+}
