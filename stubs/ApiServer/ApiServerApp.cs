@@ -35,6 +35,7 @@ namespace SelneNix.ApiServer
         public string Token;
         public JsonObject Profile;
         public Dictionary<int, string> StepStatus = new Dictionary<int, string>();
+        public Dictionary<int, DateTime> RemindAt = new Dictionary<int, DateTime>();
         public HashSet<int> DeliveredNotifications = new HashSet<int>();
     }
 
@@ -150,6 +151,8 @@ namespace SelneNix.ApiServer
                 if (actionId == "schedule_reminder" && body["remindAt"] == null)
                     return Results.BadRequest("remindAt required");
                 user.StepStatus[id] = Actions[actionId].To;
+                if (actionId == "schedule_reminder")
+                    user.RemindAt[id] = (DateTime)body["remindAt"];
                 return Results.Text("OK");
             });
 

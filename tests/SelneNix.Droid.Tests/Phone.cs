@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using SelneNix.ApiServer;
 
 // Each phone runs a whole app process that waits for its screens to settle; one at a time keeps
@@ -32,6 +33,7 @@ namespace SelneNix.Droid.Tests
         readonly WebApplication api = ApiServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
         public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "selnenix-phone-" + Guid.NewGuid().ToString("N"));
         public string ApiUrl { get; set; }
+        public ApiState Api => api.Services.GetRequiredService<ApiState>();
 
         public Phone()
         {
