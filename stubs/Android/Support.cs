@@ -419,11 +419,13 @@ namespace Android.Support.V7.Widget
 
     /// <summary>
     /// Creates and binds a holder for every item (no recycling) and keeps the item views as its
-    /// children, in order; Holders lists them for the device stand-in.
+    /// children, in order; Holders lists them for the device stand-in. As on Android, a new adapter
+    /// or data set is laid out on the main looper's next turn, not at once.
     /// </summary>
     public class RecyclerView : ViewGroup
     {
         private readonly List<ViewHolder> holders = new List<ViewHolder>();
+        private bool layoutRequested;
         private Adapter adapter;
         private LayoutManager layoutManager;
         public RecyclerView(Context context) : base(context) { }
@@ -435,13 +437,25 @@ namespace Android.Support.V7.Widget
             this.adapter?.Views.Remove(this);
             this.adapter = adapter;
             adapter?.Views.Add(this);
-            Rebuild();
+            RequestLayout();
         }
 
         public LayoutManager GetLayoutManager() => layoutManager;
         public void SetLayoutManager(LayoutManager layout) => layoutManager = layout;
 
-        internal void Rebuild()
+        internal void RequestLayout()
+        {
+            if (layoutRequested)
+                return;
+            layoutRequested = true;
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
+            {
+                layoutRequested = false;
+                Rebuild();
+            });
+        }
+
+        private void Rebuild()
         {
             foreach (var holder in holders)
                 holder.Detached();
@@ -471,7 +485,7 @@ namespace Android.Support.V7.Widget
             public void NotifyDataSetChanged()
             {
                 foreach (var view in Views.ToList())
-                    view.Rebuild();
+                    view.RequestLayout();
             }
         }
 

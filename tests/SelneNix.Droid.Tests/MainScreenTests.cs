@@ -66,7 +66,8 @@ namespace SelneNix.Droid.Tests
                 "tap PrivacyTextView", "tap ServiceTextView", "tap CloseImageButton"
             }).ToArray());
 
-            Assert.Matches("TickerTextView TextView \"Hoe .*\\?", menu);
+            var ticker = System.Text.RegularExpressions.Regex.Match(menu, "TickerTextView TextView \"(.+?)[| ]?\"\n").Groups[1].Value;
+            Assert.Contains(((string)App.RemoteConfigDefaults["TickerQuestions"]).Split('|'), question => ticker.Length > 0 && question.StartsWith(ticker));
             Assert.Contains("[intent] Intent { act=android.intent.action.DIAL dat=tel:", menu);
             Assert.Contains("android.intent.action.SEND typ=message/rfc822", menu);
             Assert.Contains("[HUD] WhatsApp staat niet op je telefoon.", menu);
