@@ -77,8 +77,6 @@ namespace Android.App
 
         public bool IsFinishing { get; private set; }
 
-        public bool IsDestroyed => State < 0;
-
         public ScreenOrientation RequestedOrientation { get; set; }
 
         public Application Application => Application.Current;
@@ -242,19 +240,6 @@ namespace Android.App
         /// </summary>
         public static bool Up() => Current?.OnMenuItemSelected(0, new MenuItem(Android.Resource.Id.Home, "Up")) == true;
 
-        /// <summary>
-        /// Forgets everything a process holds (activities, dialogs, queued work, intents) for a restart.
-        /// </summary>
-        public static void Reset()
-        {
-            stack.Clear();
-            outside.Clear();
-            Dialog.Clear();
-            Looper.MainLooper.Clear();
-            Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = null;
-            Firebase.RemoteConfig.FirebaseRemoteConfig.Reset();
-        }
-
         internal static void StartActivity(Intent intent)
         {
             var type = intent.Component?.ActivityType ?? (intent.Component == null ? null : AppActivity(intent.Component.ClassName));
@@ -366,7 +351,6 @@ namespace Android.App
         /// The dialogs showing, the top one last.
         /// </summary>
         public static IReadOnlyList<Dialog> Showing => showing;
-        internal static void Clear() => showing.Clear();
 
         /// <summary>
         /// Raised for every dialog that is shown, so the device stand-in can tell of short-lived ones.

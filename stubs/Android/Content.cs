@@ -15,7 +15,6 @@ namespace Android.Content
         public virtual Context ApplicationContext => Android.App.Application.Context;
         public virtual string PackageName => Res.ResourceTable.PackageName;
         public virtual Res.Resources Resources => Res.Resources.Instance;
-        public string GetString(int resId) => Resources.GetString(resId);
 
         /// <summary>
         /// An app activity is started on the main looper; an intent for another app is recorded in
@@ -284,7 +283,6 @@ namespace Android.Content.Res
     public class Resources : Java.Lang.Object
     {
         internal static Resources Instance { get; } = new Resources();
-        public string GetString(int id) => ResourceTable.Value("string", GetResourceEntryName(id));
 
         /// <summary>
         /// The resource's name, e.g. "TitleTextView" for an id; "home" for android.R.id.home.

@@ -176,7 +176,6 @@ namespace Firebase.RemoteConfig
         private static FirebaseRemoteConfig instance;
         private readonly Dictionary<string, string> defaults = new Dictionary<string, string>();
         public static FirebaseRemoteConfig Instance => instance ?? (instance = new FirebaseRemoteConfig());
-        internal static void Reset() => instance = null;
 
         public void SetDefaults(IDictionary<string, object> values)
         {

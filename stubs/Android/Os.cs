@@ -19,7 +19,6 @@ namespace Android.OS
         {
             public DateTime Due;
             public Action Work;
-            public Handler Owner;
         }
 
         private readonly object gate = new object();
@@ -36,34 +35,16 @@ namespace Android.OS
 
         public bool IsCurrentThread => Thread == System.Threading.Thread.CurrentThread;
 
-        /// <summary>
-        /// How many messages are queued, due or not.
-        /// </summary>
-        public int Pending
-        {
-            get { lock (gate) return queue.Count; }
-        }
-
-        internal void Enqueue(Action work, long delayMillis, Handler owner)
+        internal void Enqueue(Action work, long delayMillis)
         {
             lock (gate)
             {
-                var message = new Message { Due = DateTime.UtcNow.AddMilliseconds(Math.Max(0, delayMillis)), Work = work, Owner = owner };
+                var message = new Message { Due = DateTime.UtcNow.AddMilliseconds(Math.Max(0, delayMillis)), Work = work };
                 var index = queue.FindIndex(m => m.Due > message.Due);
                 queue.Insert(index < 0 ? queue.Count : index, message);
                 Monitor.PulseAll(gate);
             }
         }
-
-        internal void Remove(Predicate<Message> match)
-        {
-            lock (gate) queue.RemoveAll(match);
-        }
-
-        /// <summary>
-        /// Drops all queued work (a new process).
-        /// </summary>
-        public void Clear() => Remove(_ => true);
 
         /// <summary>
         /// Runs the work that is due now, and what it posts that is due at once; returns how many ran.
@@ -131,23 +112,20 @@ namespace Android.OS
 
         public bool Post(Action action)
         {
-            Looper.Enqueue(action, 0, this);
+            Looper.Enqueue(action, 0);
             return true;
         }
 
         public bool PostDelayed(Action action, long delayMillis)
         {
-            Looper.Enqueue(action, delayMillis, this);
+            Looper.Enqueue(action, delayMillis);
             return true;
         }
-
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Looper.Remove(m => m.Owner == this);
     }
 
     public class Bundle : Java.Lang.Object
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        internal IEnumerable<KeyValuePair<string, object>> Entries => values;
         public void PutString(string key, string value) => values[key] = value;
         public void PutBoolean(string key, bool value) => values[key] = value;
         public void PutInt(string key, int value) => values[key] = value;

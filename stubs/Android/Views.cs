@@ -298,10 +298,6 @@ namespace Android.Views
         int ItemId { get; }
 
         Java.Lang.ICharSequence TitleFormatted { get; }
-
-        bool IsVisible { get; }
-
-        IMenuItem SetVisible(bool visible);
     }
 
     internal sealed class Menu : Java.Lang.Object, IMenu
@@ -323,18 +319,10 @@ namespace Android.Views
         public int ItemId { get; }
 
         public Java.Lang.ICharSequence TitleFormatted { get; }
-
-        public bool IsVisible { get; private set; } = true;
-
-        public IMenuItem SetVisible(bool visible)
-        {
-            IsVisible = visible;
-            return this;
-        }
     }
 
     /// <summary>
-    /// Reads Resources/menu/NAME.xml: each item's id, title and visible.
+    /// Reads Resources/menu/NAME.xml: each item's id and title.
     /// </summary>
     public class MenuInflater : Java.Lang.Object
     {
@@ -346,10 +334,8 @@ namespace Android.Views
             var name = ResourceTable.EntryName(menuRes, "menu");
             foreach (var item in XDocument.Load(ResourceTable.File("menu", name)).Root.Elements("item"))
             {
-                var menuItem = new MenuItem(ResourceTable.Id((string)item.Attribute(android + "id"), "menu/" + name),
-                                            ResourceTable.Resolve((string)item.Attribute(android + "title")));
-                menuItem.SetVisible((string)item.Attribute(android + "visible") != "false");
-                ((Menu)menu).Items.Add(menuItem);
+                ((Menu)menu).Items.Add(new MenuItem(ResourceTable.Id((string)item.Attribute(android + "id"), "menu/" + name),
+                                                    ResourceTable.Resolve((string)item.Attribute(android + "title"))));
             }
         }
     }

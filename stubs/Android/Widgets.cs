@@ -175,7 +175,6 @@ namespace Android.Webkit
 {
     public class WebView : View
     {
-        private WebViewClient client;
         public WebView(Context context) : base(context) { }
         public WebSettings Settings { get; } = new WebSettings();
 
@@ -185,13 +184,8 @@ namespace Android.Webkit
         public string Data { get; private set; }
 
         public static void SetWebContentsDebuggingEnabled(bool enabled) { }
-        public void SetWebViewClient(WebViewClient client) => this.client = client;
+        public void SetWebViewClient(WebViewClient client) { }
         public void LoadData(string data, string mimeType, string encoding) => Data = data;
-
-        /// <summary>
-        /// A tap on a link: the client may take it (returns true), as Android asks it.
-        /// </summary>
-        public bool OpenLink(string url) => client?.ShouldOverrideUrlLoading(this, url) == true;
     }
 
     public class WebSettings : Java.Lang.Object
