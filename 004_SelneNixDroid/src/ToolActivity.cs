@@ -45,7 +45,7 @@ namespace SelneNix.Droid
 
             SetContentView(Resource.Layout.activity_tool);
             this.WireUpControlsLocal();
-            ToolbarTitle.Text = "Tool";
+            ToolbarTitle.Text = Locator.Current.GetService<IRemoteConfigService>().GetStringSetting(RemoteConfigKey.ToolTitle);
             LinkButton.Visibility = string.IsNullOrEmpty(ViewModel.Url) ? ViewStates.Gone : ViewStates.Visible;
 
             SetSupportActionBar(Toolbar);
