@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using Android.App;
@@ -18,6 +19,7 @@ namespace SelneNix.Droid
     public class OnBoardingActivity : BaseActivity<OnBoardingViewModel>, IOnBoardingSlideListener
     {
         int page;
+        readonly Dictionary<int, Fragment> pages = new Dictionary<int, Fragment>();
 
         int LastPage => OnBoardingSlide.Slides.Count + OnBoardingConsentFragment.AdditionalSlides - 1;
 
@@ -52,9 +54,17 @@ namespace SelneNix.Droid
 
         void ShowPage(int index)
         {
+            var transaction = SupportFragmentManager.BeginTransaction();
+            if (pages.TryGetValue(page, out var shown))
+                transaction.Detach(shown);
             page = index;
 
-            Fragment fragment;
+            // As the pages of a pager: each is made once and keeps what was typed on it.
+            if (pages.TryGetValue(page, out var fragment))
+            {
+                transaction.Attach(fragment).Commit();
+                return;
+            }
             if (page == 0)
                 fragment = new OnBoardingStartFragment();
             else if (page <= OnBoardingSlide.Slides.Count)
@@ -64,10 +74,9 @@ namespace SelneNix.Droid
             else
                 fragment = new OnBoardingEndFragment();
             ((IOnBoardingSlide)fragment).OnBoardingSlideListener = this;
+            pages[page] = fragment;
 
-            SupportFragmentManager.BeginTransaction()
-                .Replace(Resource.Id.onboarding_container, fragment)
-                .Commit();
+            transaction.Add(Resource.Id.onboarding_container, fragment).Commit();
         }
 
         public override void OnBackPressed() => OnBackButtonClicked();

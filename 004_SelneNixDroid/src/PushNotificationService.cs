@@ -1,6 +1,7 @@
 using Android.Support.V4.App;
 using Firebase.Iid;
 using Firebase.Messaging;
+using Pririrex.Preferences;
 using ReactiveUI;
 using Splat;
 
@@ -8,11 +9,17 @@ namespace SelneNix.Droid
 {
     /// <summary>
     /// Push registration through Firebase Cloud Messaging; the device token is the Firebase
-    /// instance token.
+    /// instance token, kept in the user preferences so that the choice survives a restart.
     /// </summary>
     public class PushNotificationService : ReactiveObject, IPushNotificationService
     {
-        string deviceToken;
+        const string DeviceTokenKey = "deviceToken";
+
+        string DeviceToken
+        {
+            get => Preferences.User.GetString(DeviceTokenKey);
+            set => Preferences.User.SetString(DeviceTokenKey, value);
+        }
 
         bool _registrationFinished;
         public bool RegistrationFinished
@@ -44,13 +51,13 @@ namespace SelneNix.Droid
             FirebaseMessaging.Instance.AutoInitEnabled = false;
             FirebaseInstanceId.Instance.DeleteInstanceId();
 
-            deviceToken = null;
+            DeviceToken = null;
             Status = PushNotificationStatus.Disabled;
         }
 
         public void RegistrationSuccess(string deviceToken)
         {
-            this.deviceToken = deviceToken;
+            DeviceToken = deviceToken;
             RegistrationFinished = true;
             Status = PushNotificationStatus.Enabled;
         }
@@ -58,7 +65,7 @@ namespace SelneNix.Droid
         public void RegistrationFailed(string error)
         {
             this.Log().Warn($"Push registration failed: {error}");
-            deviceToken = null;
+            DeviceToken = null;
             RegistrationFinished = true;
             Status = PushNotificationStatus.Disabled;
         }
@@ -67,8 +74,8 @@ namespace SelneNix.Droid
 
         public void ClearNotifications() => NotificationManagerCompat.From(Android.App.Application.Context).CancelAll();
 
-        public string GetDeviceToken() => deviceToken;
+        public string GetDeviceToken() => DeviceToken;
 
-        public bool HasPushToken() => !string.IsNullOrEmpty(deviceToken);
+        public bool HasPushToken() => !string.IsNullOrEmpty(DeviceToken);
     }
 }

@@ -195,6 +195,7 @@ namespace Android.Support.V4.App
         {
             public bool Replace;
             public bool Remove;
+            public bool Detach;
             public int ContainerId;
             public Fragment Fragment;
             public string Tag;
@@ -213,6 +214,13 @@ namespace Android.Support.V4.App
             With(new Op { Replace = true, ContainerId = containerViewId, Fragment = fragment, Tag = tag });
 
         public FragmentTransaction Remove(Fragment fragment) => With(new Op { Remove = true, Fragment = fragment });
+
+        /// <summary>
+        /// Detach keeps the fragment (and its state) but drops its view; Attach shows it again in its container.
+        /// </summary>
+        public FragmentTransaction Detach(Fragment fragment) => With(new Op { Remove = true, Detach = true, Fragment = fragment });
+
+        public FragmentTransaction Attach(Fragment fragment) => With(new Op { ContainerId = fragment.ContainerId, Fragment = fragment, Tag = fragment.Tag });
 
         public FragmentTransaction AddToBackStack(string name)
         {
@@ -254,7 +262,7 @@ namespace Android.Support.V4.App
                 }
                 if (op.Remove)
                 {
-                    manager.Remove(op.Fragment, addToBackStack);
+                    manager.Remove(op.Fragment, addToBackStack || op.Detach);
                     continue;
                 }
                 if (op.Replace)

@@ -51,6 +51,17 @@ namespace Android.Widget
 
         public IMovementMethod MovementMethod { get; set; }
 
+        /// <summary>
+        /// A tap on the link with this text in HTML text: with LinkMovementMethod it opens by an
+        /// ACTION_VIEW intent, as Android's URLSpan does; without it the tap does nothing.
+        /// </summary>
+        public void ClickLink(string linkText)
+        {
+            var url = Html.LinkUrl((TextFormatted as Html.Spanned)?.Source, linkText);
+            if (MovementMethod is LinkMovementMethod)
+                Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(url)));
+        }
+
         public enum BufferType
         {
             Normal = 0,
@@ -184,8 +195,15 @@ namespace Android.Webkit
         public string Data { get; private set; }
 
         public static void SetWebContentsDebuggingEnabled(bool enabled) { }
-        public void SetWebViewClient(WebViewClient client) { }
+        private WebViewClient client;
+        public void SetWebViewClient(WebViewClient client) => this.client = client;
         public void LoadData(string data, string mimeType, string encoding) => Data = data;
+
+        /// <summary>
+        /// A tap on the link with this text in the page: its URL goes to the client (no web here to
+        /// load it in place).
+        /// </summary>
+        public void ClickLink(string linkText) => client?.ShouldOverrideUrlLoading(this, Html.LinkUrl(Data, linkText));
     }
 
     public class WebSettings : Java.Lang.Object
@@ -220,12 +238,27 @@ namespace Android.Text
             var text = Regex.Replace(source ?? "", @"<br\s*/?>", "\n", RegexOptions.IgnoreCase);
             text = Regex.Replace(text, @"</p\s*>", "\n\n", RegexOptions.IgnoreCase);
             text = Regex.Replace(text, "<[^>]*>", "");
-            return new Spanned(WebUtility.HtmlDecode(text).Trim());
+            return new Spanned(WebUtility.HtmlDecode(text).Trim(), source);
         }
 
-        private sealed class Spanned : Java.Lang.String, ISpanned
+        /// <summary>
+        /// The URL of the link (a href) in the HTML whose text is linkText; a missing one fails loudly.
+        /// </summary>
+        internal static string LinkUrl(string html, string linkText)
         {
-            public Spanned(string value) : base(value) { }
+            foreach (Match link in Regex.Matches(html ?? "", @"<a\s[^>]*href\s*=\s*[""']([^""']*)[""'][^>]*>(.*?)</a\s*>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                if (FromHtml(link.Groups[2].Value).ToString() == linkText)
+                    return WebUtility.HtmlDecode(link.Groups[1].Value);
+            throw new ArgumentException("No link " + linkText);
+        }
+
+        /// <summary>
+        /// The text, and the HTML it came from for its links.
+        /// </summary>
+        internal sealed class Spanned : Java.Lang.String, ISpanned
+        {
+            internal readonly string Source;
+            public Spanned(string value, string source) : base(value) => Source = source;
         }
     }
 }

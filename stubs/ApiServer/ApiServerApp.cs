@@ -1,9 +1,11 @@
-// Stands in for the SelneNix backend and App Center's release API, which can't be had: serves their routes from seed.json and in-memory state.
+// Stands in for the SelneNix backend and App Center's release API, which can't be had: serves their routes from seed.json and the state it keeps.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -20,10 +22,11 @@ namespace SelneNix.ApiServer
 
     /// <summary>
     /// All state of one server instance; Flows records start-flow and stop-flows calls
-    /// ("subject 1", "notification 2", "stop").
+    /// ("subject 1", "notification 2", "stop"). All but Seed is what the server keeps across starts.
     /// </summary>
     public class ApiState
     {
+        [JsonIgnore]
         public JsonObject Seed;
         public Dictionary<string, User> Users = new Dictionary<string, User>();
         public List<string> Flows = new List<string>();
@@ -63,7 +66,8 @@ namespace SelneNix.ApiServer
 
         /// <summary>
         /// Builds the server: `--urls` (default http://127.0.0.1:5080), `--seed PATH` (default
-        /// seed.json next to this assembly). After StartAsync, app.Urls holds the bound address.
+        /// seed.json next to this assembly), `--data FOLDER` (where the state is kept, in api-state.json, and
+        /// read back on the next start there; none by default). After StartAsync, app.Urls holds the bound address.
         /// </summary>
         public static WebApplication Create(string[] args)
         {
@@ -72,7 +76,10 @@ namespace SelneNix.ApiServer
                 builder.WebHost.UseUrls("http://127.0.0.1:5080");
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var seedPath = builder.Configuration["seed"] ?? Path.Combine(Path.GetDirectoryName(typeof(ApiServerApp).Assembly.Location), "seed.json");
-            var state = new ApiState { Seed = JsonNode.Parse(File.ReadAllText(seedPath)).AsObject() };
+            var statePath = builder.Configuration["data"] is string data ? Path.Combine(data, "api-state.json") : null;
+            var stateJson = new JsonSerializerOptions { IncludeFields = true };
+            var state = statePath != null && File.Exists(statePath) ? JsonSerializer.Deserialize<ApiState>(File.ReadAllText(statePath), stateJson) : new ApiState();
+            state.Seed = JsonNode.Parse(File.ReadAllText(seedPath)).AsObject();
             builder.Services.AddSingleton(state);
             var app = builder.Build();
 
@@ -96,6 +103,8 @@ namespace SelneNix.ApiServer
                         context.Items["user"] = user;
                     }
                     await next();
+                    if (statePath != null)
+                        File.WriteAllText(statePath, JsonSerializer.Serialize(state, stateJson));
                 }
                 finally { gate.Release(); }
             });

@@ -147,7 +147,11 @@ namespace SelneNix.Device
             {
                 case "tap":
                     var view = Find(Arg(1));
-                    if (parts.Length > 2)
+                    if (parts.Length > 2 && view is Android.Webkit.WebView web)
+                        web.ClickLink(parts[2]);
+                    else if (parts.Length > 2 && view is TextView textView)
+                        textView.ClickLink(parts[2]);
+                    else if (parts.Length > 2)
                         Row(view, int.Parse(parts[2])).PerformClick();
                     else if (!view.Enabled)
                         Console.WriteLine($"({parts[1]} is disabled)");
@@ -194,7 +198,7 @@ namespace SelneNix.Device
                     Looper.MainLooper.Run(TimeSpan.FromSeconds(double.Parse(Arg(1), System.Globalization.CultureInfo.InvariantCulture)));
                     break;
                 default:
-                    Console.WriteLine("(unknown command; commands: tap ID [ROW], type ID TEXT, check ID, back, up, menu ID, dialog LABEL, start ACTIVITY KEY=VALUE..., wait SECONDS, restart, quit)");
+                    Console.WriteLine("(unknown command; commands: tap ID [ROW | LINK TEXT], type ID TEXT, check ID, back, up, menu ID, dialog LABEL, start ACTIVITY KEY=VALUE..., wait SECONDS, restart, quit)");
                     break;
             }
         }

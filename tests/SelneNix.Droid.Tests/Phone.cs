@@ -30,16 +30,21 @@ namespace SelneNix.Droid.Tests
         /// </summary>
         public static readonly string[] ToMainScreen = Onboarding.Concat(new[] { "dialog Later", "dialog Nee, bedankt", "dialog Later", "back" }).ToArray();
 
-        readonly WebApplication api = ApiServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
-        public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "selnenix-phone-" + Guid.NewGuid().ToString("N"));
+        readonly WebApplication api;
+        public readonly string DataFolder;
         public string ApiUrl { get; set; }
         public ApiState Api => api.Services.GetRequiredService<ApiState>();
 
-        public Phone()
+        /// <summary>
+        /// A new folder unless one is given: the API stand-in keeps its state there, as the start command has it.
+        /// </summary>
+        public Phone(string dataFolder = null)
         {
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "selnenix-phone-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataFolder);
+            api = ApiServerApp.Create(new[] { "--urls", "http://127.0.0.1:0", "--data", DataFolder });
             api.StartAsync().Wait();
             ApiUrl = api.Urls.First();
-            Directory.CreateDirectory(DataFolder);
         }
 
         /// <summary>

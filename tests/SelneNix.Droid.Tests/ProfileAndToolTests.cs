@@ -33,6 +33,11 @@ namespace SelneNix.Droid.Tests
             Assert.Contains("NameTextView TextView \"Piet\"", screens[0]);
             Assert.Contains("AddressTextView TextView \"4321 CD\"", screens[0]);
             Assert.Equal("piet@example.nl", (string)phone.Api.Users.Values.Single().Profile["email"]);
+
+            // A new app process shows the last choice: off, and on again after a restart.
+            var restarted = phone.Run("tap ProfileDetailsLinearLayout", "check NotificationSwitch", "restart", "tap ProfileDetailsLinearLayout");
+            Assert.Contains("NotificationSwitch Switch \"Meldingen\" [ ]", restarted.Split("\n> ")[1]);
+            Assert.Contains("NotificationSwitch Switch \"Meldingen\" [x]", Phone.Last(restarted));
         }
 
         [Fact]

@@ -15,9 +15,13 @@ namespace SelneNix.Droid.Tests
             Assert.Contains("[HUD] Laden... (shown, now closed)", first);
             Assert.Contains("== NotificationActivity", Phone.Last(first));
 
-            var later = phone.Run();
+            // A new start on the same folder: the API stand-in reads back the user it kept there.
+            phone.Dispose();
+            using var again = new Phone(phone.DataFolder);
+            var later = again.Run();
             Assert.StartsWith("== MainActivity", later.Split("\n").First(line => line.StartsWith("==")));
             Assert.Contains("NameTextView TextView \"Jan\"", later);
+            Assert.Contains("tool_title TextView \"Brandveiligheidscheck\"", later);
         }
 
         [Fact]
@@ -26,7 +30,8 @@ namespace SelneNix.Droid.Tests
             using var phone = new Phone();
 
             var output = phone.Run("tap StartButton", "type InputEditText J", "tap NextButton", "type InputEditText Jan", "tap NextButton",
-                "type InputEditText jan@", "type InputEditText jan@example.nl", "tap NextButton", "tap NextButton", "check ComplianceCheckBox");
+                "tap BackImageView", "tap NextButton", "type InputEditText jan@", "type InputEditText jan@example.nl", "tap NextButton",
+                "tap DescriptionTextView privacyreglement", "tap NextButton", "check ComplianceCheckBox");
             var screens = output.Split("\n> ");
 
             Assert.Contains("error \"Naam is verplicht\"", screens[1]);
@@ -35,10 +40,14 @@ namespace SelneNix.Droid.Tests
             Assert.Contains("(NextButton is disabled)", screens[3]);
             Assert.DoesNotContain("(disabled)", screens[4]);
             Assert.Contains("error \"E-mailadres is verplicht\"", screens[5]);
-            Assert.Contains("error \"Ongeldig e-mailadres\"", screens[6]);
-            Assert.Contains("ComplianceCheckBox CheckBox \"Ik ga akkoord met het privacyreglement\" [ ]", screens[8]);
-            Assert.Contains("(NextButton is disabled)", screens[9]);
-            Assert.DoesNotContain("(disabled)", screens[10]);
+            Assert.Contains("InputEditText TextInputEditText \"Jan\"", screens[6]);
+            Assert.DoesNotContain("error", screens[6]);
+            Assert.DoesNotContain("(disabled)", screens[6]);
+            Assert.Contains("error \"Ongeldig e-mailadres\"", screens[8]);
+            Assert.Contains("ComplianceCheckBox CheckBox \"Ik ga akkoord met het privacyreglement\" [ ]", screens[10]);
+            Assert.Contains("[intent] Intent { act=android.intent.action.VIEW dat=https://www.selnenix.example/privacy }", screens[11]);
+            Assert.Contains("(NextButton is disabled)", screens[12]);
+            Assert.DoesNotContain("(disabled)", screens[13]);
         }
 
         [Fact]

@@ -13,8 +13,9 @@ namespace SelneNix.Droid.Tests
         {
             using var phone = new Phone();
 
-            var output = phone.Run(Then("tap PreventionSubjectRecyclerView 0", "tap PersonalizeButton", "tap OpenPreventionSubjectStepRecyclerView 1"));
-            var screens = output.Split("\n> ").Reverse().ToArray();
+            var output = phone.Run(Then("tap PreventionSubjectRecyclerView 0", "tap PersonalizeButton", "tap OpenPreventionSubjectStepRecyclerView 1",
+                "tap DescriptionWebView Zo test je een rookmelder"));
+            var screens = output.Split("\n> ").Reverse().Skip(1).ToArray();
 
             Assert.Contains("ToolbarTitle TextView \"Brandveiligheid\"", screens[2]);
             Assert.Contains("FinishedStepsTextView TextView \"Je hebt nog geen stappen voor brandveiligheid afgerond.\"", screens[2]);
@@ -25,6 +26,7 @@ namespace SelneNix.Droid.Tests
             Assert.Contains("DescriptionWebView WebView Druk één keer per maand", screens[0]);
             Assert.Contains("[0] step_action_text TextView \"Gedaan\"\n", screens[0]);
             Assert.Contains("[1] step_action_text TextView \"Had ik al gedaan\" (disabled)", screens[0]);
+            Assert.Contains("[intent] Intent { act=android.intent.action.VIEW dat=https://www.selnenix.example/rookmelders-testen }", Phone.Last(output));
         }
 
         [Fact]
