@@ -14,7 +14,8 @@ namespace SelneNix.Droid
 {
     /// <summary>
     /// Launcher: without a stored token onboarding starts; with one the profile is fetched and
-    /// LoadingViewModel's Navigate picks the main screen or onboarding.
+    /// LoadingViewModel's Navigate picks onboarding or StartApplication, whose ApplicationInitialized
+    /// opens the main screen when the profile is complete and onboarding when it is not.
     /// </summary>
     [Activity(MainLauncher = true, NoHistory = true, Theme = "@style/Theme.SelneNix.Fullscreen")]
     public class LoadingActivity : BaseActivity<LoadingViewModel>
@@ -39,7 +40,16 @@ namespace SelneNix.Droid
             {
                 ViewModel.Navigate.RegisterHandler(context =>
                 {
-                    NavigateTo(context.Input);
+                    if (context.Input == StartApplication)
+                        Observable.Return(Unit.Default).InvokeCommand(ViewModel.StartApplication).DisposeWith(d);
+                    else
+                        NavigateTo(context.Input);
+                    context.SetOutput(Unit.Default);
+                }).DisposeWith(d);
+
+                ViewModel.ApplicationInitialized.RegisterHandler(context =>
+                {
+                    NavigateTo(context.Input ? StartApplication : ShowOnBoarding);
                     context.SetOutput(Unit.Default);
                 }).DisposeWith(d);
 

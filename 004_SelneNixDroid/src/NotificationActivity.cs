@@ -27,6 +27,12 @@ namespace SelneNix.Droid
             SetContentView(Resource.Layout.activity_notification);
             this.WireUpControlsLocal();
 
+            ViewModel.CloseNotificationMessage.RegisterHandler(context =>
+            {
+                Finish();
+                context.SetOutput(Unit.Default);
+            });
+
             this.WhenActivated(d =>
             {
                 this.Bind(ViewModel, vm => vm.PostalCode, v => v.PostalCodeEditText.Text).DisposeWith(d);
@@ -36,12 +42,6 @@ namespace SelneNix.Droid
                     .Select(_ => ViewModel.PostUserProfileUpdate)
                     .InvokeCommand(ViewModel.UpdateProfile)
                     .DisposeWith(d);
-
-                ViewModel.CloseNotificationMessage.RegisterHandler(context =>
-                {
-                    Finish();
-                    context.SetOutput(Unit.Default);
-                }).DisposeWith(d);
             });
         }
 

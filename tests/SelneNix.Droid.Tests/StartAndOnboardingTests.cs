@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -22,6 +23,12 @@ namespace SelneNix.Droid.Tests
             Assert.StartsWith("== MainActivity", later.Split("\n").First(line => line.StartsWith("==")));
             Assert.Contains("NameTextView TextView \"Jan\"", later);
             Assert.Contains("tool_title TextView \"Brandveiligheidscheck\"", later);
+
+            // A profile whose registration is not completed, here the cached one the fetch starts with, reopens onboarding.
+            var cached = Path.Combine(phone.DataFolder, "blobcache-secure", "Profile.json");
+            File.WriteAllText(cached, File.ReadAllText(cached).Replace("\"registrationCompleted\":true", "\"registrationCompleted\":false"));
+            var incomplete = again.Run();
+            Assert.StartsWith("== OnBoardingActivity", incomplete.Split("\n").First(line => line.StartsWith("==")));
         }
 
         [Fact]
