@@ -104,8 +104,8 @@ namespace Pririrex.Dialogs
 
             if (button != null)
             {
-                // The task completes only through this button callback, and its result is the
-                // index the implementation reports.
+                // The button callback completes the task with the index the implementation
+                // reports.
                 alert.SetNeutralButton(button, buttonIndex => tcs.SetResult(buttonIndex));
             }
             
@@ -114,6 +114,8 @@ namespace Pririrex.Dialogs
                 alert.SetCancelable(cancelable);
             }
 
+            // Cancelling the alert completes the task as the neutral button does.
+            alert.SetCancelAction(() => tcs.TrySetResult(AlertButtonNeutral));
             alert.Show();
 
             return tcs.Task;
@@ -179,6 +181,8 @@ namespace Pririrex.Dialogs
                 alert.SetCancelable(cancelable);
             }
 
+            // Cancelling the alert completes the task as the neutral button does.
+            alert.SetCancelAction(() => tcs.TrySetResult(AlertButtonNeutral));
             alert.Show();
 
             return tcs.Task;
@@ -242,6 +246,8 @@ namespace Pririrex.Dialogs
                 alert.SetCancelable(cancelable);
             }
 
+            // Cancelling the alert completes the task as the neutral button does.
+            alert.SetCancelAction(() => tcs.TrySetResult(AlertButtonNeutral));
             alert.Show();
 
             return tcs.Task;

@@ -18,6 +18,12 @@ namespace Pririrex.Dialogs
         IAlert SetNeutralButton(string label, Dialogs.AlertButtonAction action = null);
 
         IAlert SetCancelable(bool cancelable);
+
+        /// <summary>
+        /// Runs the action when the user cancels the alert (back key, tap outside) instead of
+        /// pressing a button.
+        /// </summary>
+        IAlert SetCancelAction(Action action);
     
         void Show();
         

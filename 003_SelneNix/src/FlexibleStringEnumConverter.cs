@@ -25,6 +25,10 @@ namespace SelneNix
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            // A JSON null stays null for a nullable enum.
+            if (reader.TokenType == JsonToken.Null && Nullable.GetUnderlyingType(objectType) != null)
+                return null;
+
             // Unwraps Nullable<T> so Enum.Parse and Activator get the enum type itself rather than
             // the nullable wrapper.
             objectType = Nullable.GetUnderlyingType(objectType) ?? objectType;
@@ -51,8 +55,8 @@ namespace SelneNix
                             return Enum.Parse(objectType, s, true);
                         }
                     default:
-                        // Null or other tokens give the enum's zero value; reference types give
-                        // null.
+                        // Other tokens, and null for a non-nullable enum, give the enum's zero
+                        // value; reference types give null.
                         return objectType.GetTypeInfo().IsValueType
                             ? Activator.CreateInstance(objectType)
                             : null;

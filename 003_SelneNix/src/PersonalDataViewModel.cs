@@ -56,7 +56,7 @@ namespace SelneNix
         /// <summary>
         /// Builds the request from rows 0, 1 and 2, which are name, e-mail and postal code.
         /// </summary>
-        public PostUserProfileUpdate PostUserProfileUpdate => new PostUserProfileUpdate(DataList[0].Value, DataList[1].Value, DataList[2].Value);
+        public PostUserProfileUpdate PostUserProfileUpdate => new PostUserProfileUpdate(DataList[0].Value, DataList[2].Value, DataList[1].Value);
 
         private string _updateProfileDialogTitle;
         public string UpdateProfileDialogTitle

@@ -160,13 +160,14 @@ namespace SelneNix
 
         /// <summary>
         /// Skipped steps appear in neither list; every status other than Skipped or Finished counts
-        /// as open.
+        /// as open. Progress without steps gives two empty lists.
         /// </summary>
         private void HandleProgress(PreventionSubjectProgress progress)
         {
             Progress = progress;
-            OpenSteps = new List<PreventionSubjectStepViewModel>(progress.Steps.Where((step => step.Status != PreventionSubjectStepStatus.Skipped && step.Status != PreventionSubjectStepStatus.Finished)).Select((step => new PreventionSubjectStepViewModel(PreventionSubjectViewModel.PreventionSubject, step))));
-            FinishedSteps = new List<PreventionSubjectStepViewModel>(progress.Steps.Where((step => step.Status == PreventionSubjectStepStatus.Finished)).Select((step => new PreventionSubjectStepViewModel(PreventionSubjectViewModel.PreventionSubject, step))));
+            var steps = progress.Steps ?? new List<PreventionSubjectStep>();
+            OpenSteps = new List<PreventionSubjectStepViewModel>(steps.Where((step => step.Status != PreventionSubjectStepStatus.Skipped && step.Status != PreventionSubjectStepStatus.Finished)).Select((step => new PreventionSubjectStepViewModel(PreventionSubjectViewModel.PreventionSubject, step))));
+            FinishedSteps = new List<PreventionSubjectStepViewModel>(steps.Where((step => step.Status == PreventionSubjectStepStatus.Finished)).Select((step => new PreventionSubjectStepViewModel(PreventionSubjectViewModel.PreventionSubject, step))));
         }
 
         /// <summary>

@@ -80,30 +80,32 @@ namespace SelneNix
                 .Select(token => Observable.FromAsync(() => SetStringInStorage(accessTokenKey, token)))
             .Switch().Subscribe();
 
-            // WhenAnyValue also emits the starting value, so 0 is written once before the stored
-            // value loads.
+            // Skip(1) drops the starting value WhenAnyValue emits, so it can't overwrite the stored
+            // value while that loads.
             this.WhenAnyValue(m => m.NextMessageOffset)
+                .Skip(1)
                 .Select(offset => Observable.FromAsync(() => SetLongInStorage(nextMessageOffsetKey, offset)))
             .Switch().Subscribe();
 
-            // The initial false is written right away; if it lands after the load, a stored true
-            // can be replaced by false.
+            // As above, the starting false is not written over a stored true.
             this.WhenAnyValue(m => m.SeenProfile)
+                .Skip(1)
                 .Select(seenProfile => Observable.FromAsync(() => SetBoolInStorage(seenProfileKey, seenProfile)))
             .Switch().Subscribe();
 
             this.WhenAnyValue(m => m.SeenAcceptNotificationMessage)
+                .Skip(1)
                 .Select(seenAcceptNotificationMessage => Observable.FromAsync(() => SetBoolInStorage(seenAcceptNotificationMessageKey, seenAcceptNotificationMessage)))
             .Switch().Subscribe();
 
             this.WhenAnyValue(m => m.SeenOnBoarding)
+                .Skip(1)
                 .Select(seenOnBoarding => Observable.FromAsync(() => SetBoolInStorage(seenOnBoardingKey, seenOnBoarding)))
             .Switch().Subscribe();
         }
 
         /// <summary>
-        /// When secure storage returns empty or throws, the fallback preferences are read; an
-        /// exception from the first read still propagates after the finally.
+        /// When secure storage returns empty or throws, the fallback preferences are read.
         /// </summary>
         private async Task<string> GetStringFromStorage(string key)
         {
@@ -111,6 +113,10 @@ namespace SelneNix
             try
             {
                 value = await SecureStorage.GetAsync(key);
+            }
+            catch (Exception)
+            {
+                // The fallback below is read in its place.
             }
             finally
             {
@@ -149,6 +155,10 @@ namespace SelneNix
             {
                 long.TryParse(await SecureStorage.GetAsync(key), out value);
             }
+            catch (Exception)
+            {
+                // The fallback below is read in its place.
+            }
             finally
             {
                 if (value == 0)
@@ -185,6 +195,10 @@ namespace SelneNix
             {
                 bool.TryParse(await SecureStorage.GetAsync(key), out value);
                 parsed = true;
+            }
+            catch (Exception)
+            {
+                // The fallback below is read in its place.
             }
             finally
             {

@@ -26,6 +26,8 @@ namespace SelneNix.Droid
             var response = Observable.Return(request)
                 .Log(this, $"[{guid}] request")
                 .SelectMany(req => base.SendAsync(req, cancellationToken).ToObservable())
+                // A 401 answer is raised as the exception HandleNonSuccessStatusCode matches.
+                .Select(res => res.StatusCode == System.Net.HttpStatusCode.Unauthorized ? throw new HttpRequestException("401 (Unauthorized)") : res)
                 .Log(this, $"[{guid}] response")
                 .Catch<HttpResponseMessage, Exception>(exception =>
                 {

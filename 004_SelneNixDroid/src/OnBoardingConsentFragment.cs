@@ -68,13 +68,13 @@ namespace SelneNix.Droid
 
             this.WhenActivated(d =>
             {
-                // Next stays disabled until the consent box is ticked. This subscription is not
-                // tied to the activation disposable.
+                // Next stays disabled until the consent box is ticked.
                 this.WhenAnyValue(f => f.ComplianceCheckBox.Checked)
                     .Subscribe(enabled =>
                     {
                         NextButton.Enabled = enabled;
-                    });
+                    })
+                    .DisposeWith(d);
 
                 this.WhenAnyValue(f => f.ViewModel.DescriptionText)
                     .Select(text => text.FromHtml())

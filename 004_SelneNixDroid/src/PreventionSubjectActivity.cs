@@ -102,9 +102,10 @@ namespace SelneNix.Droid
             base.OnNewIntent(intent);
             // The cached values were read from the previous intent; clearing them before swapping
             // Intent makes the getters below parse the new extras instead of returning the old
-            // subject and step.
+            // subject, step and flag.
             _preventionSubjectStep = null;
             _preventionSubject = null;
+            _preventionNavigationFromTool = null;
             // Intent must be replaced before the getters run, because they read their extras from
             // Intent.
             Intent = intent;

@@ -50,7 +50,9 @@ namespace SelneNix.Droid
             var iconData = child.IconData;
 
             // The circular background and remote image are only set when there is an icon URL.
-            // Otherwise the holder's views are left as they are.
+            // Otherwise they stay cleared, so a reused holder shows no earlier subject's icon.
+            Android.Support.V4.View.ViewCompat.SetBackground(viewHolder.ThemeFrameLayout, null);
+            viewHolder.ThemeImageView.SetImageDrawable(null);
             if (iconData != null)
             {
                 if (!string.IsNullOrEmpty(iconData.Url))

@@ -46,8 +46,9 @@ namespace SelneNix.Droid
             var viewModel = PreventionSubjectStepViewModels[position];
             viewHolder.SubjectStepTextView.Text = viewModel.TitleLabel;
 
-            // With no URL the image view is left untouched, so a recycled row may still show the
-            // previous row's picture.
+            // With no URL the image view is cleared, so a recycled row shows no previous row's
+            // picture.
+            viewHolder.PreventionSubjectStepImageView.SetImageDrawable(null);
             if (!string.IsNullOrEmpty(viewModel.ImageUrl))
             {
                 // The radius of 250 rounds the corners; the transformation runs before the image

@@ -60,7 +60,7 @@ namespace SelneNix.Droid
                     .DisposeWith(d);
 
                 // Clicking the update button executes UpdateProfile.
-                this.BindCommand(ViewModel, vm => vm.UpdateProfile, v => v.UpdateProfileButton, nameof(UpdateProfileButton.Click));
+                this.BindCommand(ViewModel, vm => vm.UpdateProfile, v => v.UpdateProfileButton, nameof(UpdateProfileButton.Click)).DisposeWith(d);
 
                 this.Bind(ViewModel, vm => vm.NotificationsEnabled, v => v.NotificationSwitch.Checked).DisposeWith(d);
 

@@ -174,12 +174,14 @@ namespace SelneNix.Droid
         {
             var restClient = Locator.Current.GetService<ISelneNixRestClient>();
 
+            // A tool id that is not in the list opens nothing; a failed request is logged.
             restClient.GetPreventionTools()
                 .Select(tools => tools.FirstOrDefault(tool => tool.Id == context.Input))
+                .Where(tool => tool != null)
                 .Subscribe(tool =>
                 {
                     ToolActivity.Launch(CrossCurrentActivity.Current.Activity, tool);
-                });
+                }, exception => LogHost.Default.Warn(exception, nameof(HandleOpenTool)));
 
             // The output is set before the tool list arrives, so the caller continues without
             // waiting and the tool screen opens later.

@@ -1,3 +1,4 @@
+using System;
 using Android.App;
 using Android.Content;
 
@@ -10,6 +11,7 @@ namespace Pririrex.Dialogs.Droid
     {
         private readonly AlertDialog.Builder builder;
         private AlertDialog dialog;
+        private Action cancelAction;
 
         public Alert(Context context)
         {
@@ -52,9 +54,16 @@ namespace Pririrex.Dialogs.Droid
             return this;
         }
 
+        public IAlert SetCancelAction(Action action)
+        {
+            cancelAction = action;
+            return this;
+        }
+
         public void Show()
         {
             dialog = builder.Show();
+            dialog.CancelEvent += (sender, e) => cancelAction?.Invoke();
         }
 
         public void Dismiss()

@@ -71,6 +71,7 @@ namespace SelneNix.Droid.Tests
         [Theory]
         [InlineData("Ja", Dialogs.AlertButtonPositive)]
         [InlineData("Nee", Dialogs.AlertButtonNeutral)]
+        [InlineData(null, Dialogs.AlertButtonNeutral)]
         public async Task ShowConfirmAsyncReportsThePressedButton(string label, int expected)
         {
             Looper.PrepareMainLooper();
@@ -78,10 +79,28 @@ namespace SelneNix.Droid.Tests
 
             var result = dialogs.ShowConfirmAsync("Stap afronden", "Heb je deze stap uitgevoerd?", "Ja", "Nee");
             var alert = Host.Dialogs.OfType<AlertDialog>().Last(dialog => dialog.Message == "Heb je deze stap uitgevoerd?");
-            alert.PressButton(label);
+            // No label: the back key cancels the alert.
+            if (label == null)
+                Host.Back();
+            else
+                alert.PressButton(label);
 
-            Assert.Equal(expected, await result);
+            Assert.Equal(expected, await result.WaitAsync(TimeSpan.FromSeconds(5)));
             Assert.False(alert.IsShowing);
+        }
+
+        [Fact]
+        public async Task CancelledAlertAndNegativeConfirmCompleteAsNeutral()
+        {
+            Looper.PrepareMainLooper();
+            var dialogs = new Dialogs(new AlertBuilder(), new ProgressHUD());
+
+            foreach (var show in new Func<Task<int>>[] { () => dialogs.ShowAlertAsync("Verbindingsfout"), () => dialogs.ShowConfirmNegativeAsync("Stap overslaan") })
+            {
+                var result = show();
+                Host.Back();
+                Assert.Equal(Dialogs.AlertButtonNeutral, await result.WaitAsync(TimeSpan.FromSeconds(5)));
+            }
         }
     }
 }

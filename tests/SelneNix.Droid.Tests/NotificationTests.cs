@@ -20,12 +20,15 @@ namespace SelneNix.Droid.Tests
             Assert.Contains("ToolbarTitle TextView \"Valpreventie\"", screens[11]);
 
             var pushed = phone.Run("start MainActivity identifier=prevention_tool data={\"prevention_tool_id\":2}",
-                "start MainActivity identifier=prevention_subject_step_reminder data={\"prevention_subject_id\":2,\"prevention_subject_step_id\":202}");
+                "start MainActivity identifier=prevention_subject_step_reminder data={\"prevention_subject_id\":2,\"prevention_subject_step_id\":202}",
+                "start MainActivity identifier=prevention_tool data={\"prevention_tool_id\":99}");
             screens = pushed.Split("\n> ");
 
             Assert.Contains("== ToolActivity", screens[1]);
             Assert.Contains("TitleTextView TextView \"Vakantiechecklist\"", screens[1]);
             Assert.Contains("TitleTextView TextView \"Buitenverlichting met sensor\"", screens[2]);
+            // A tool that is no longer in the list opens nothing.
+            Assert.DoesNotContain("ToolActivity", screens[3]);
             Assert.DoesNotContain("[dialog]", pushed);
         }
     }

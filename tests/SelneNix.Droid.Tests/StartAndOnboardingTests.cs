@@ -29,6 +29,11 @@ namespace SelneNix.Droid.Tests
             File.WriteAllText(cached, File.ReadAllText(cached).Replace("\"registrationCompleted\":true", "\"registrationCompleted\":false"));
             var incomplete = again.Run();
             Assert.StartsWith("== OnBoardingActivity", incomplete.Split("\n").First(line => line.StartsWith("==")));
+
+            // A session the server no longer knows (401) clears the stored token, so the start after it onboards.
+            again.Api.Users.Clear();
+            again.Run();
+            Assert.StartsWith("== OnBoardingActivity", again.Run().Split("\n").First(line => line.StartsWith("==")));
         }
 
         [Fact]

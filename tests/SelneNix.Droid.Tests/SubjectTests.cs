@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -12,6 +13,9 @@ namespace SelneNix.Droid.Tests
         public void OverviewShowsProgressAndStepsAndPersonalizeStartsTheFlow()
         {
             using var phone = new Phone();
+            // Progress as the app last saw it, without the steps field the model allows to be missing; the fresh one follows.
+            Directory.CreateDirectory(Path.Combine(phone.DataFolder, "blobcache-secure"));
+            File.WriteAllText(Path.Combine(phone.DataFolder, "blobcache-secure", "PreventionSubjectProgress_1.json"), "{\"id\":1,\"progress\":0,\"averageStepsFinished\":2}");
 
             var output = phone.Run(Then("tap PreventionSubjectRecyclerView 0", "tap PersonalizeButton", "tap OpenPreventionSubjectStepRecyclerView 1",
                 "tap DescriptionWebView Zo test je een rookmelder"));

@@ -55,6 +55,7 @@ namespace SelneNix.Tests
             public IAlert SetNegativeButton(string label, Dialogs.AlertButtonAction action = null) => this;
             public IAlert SetNeutralButton(string label, Dialogs.AlertButtonAction action = null) => this;
             public IAlert SetCancelable(bool cancelable) => this;
+            public IAlert SetCancelAction(Action action) => this;
             public void Show() { lock (Alerts) Alerts.Add(message); positive?.Invoke(Dialogs.AlertButtonPositive); }
             public void Dismiss() { }
             public void Dispose() { }

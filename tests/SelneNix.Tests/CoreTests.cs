@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
@@ -116,6 +117,29 @@ namespace SelneNix.Tests
             Assert.Equal(42, again.NextMessageOffset);
         }
 
+        [Fact]
+        public async Task SecurePreferencesFallBackWhenSecureStorageFails()
+        {
+            // An unreadable store: SecureStorage throws on every read and write.
+            FileSystem.AppDataDirectory = Path.Combine(Path.GetTempPath(), "selnenix-unreadable-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                File.WriteAllText(Path.Combine(FileSystem.AppDataDirectory, "secure-storage.json"), "{");
+                new SecurePreferences { AccessToken = "bewaard", NextMessageOffset = 7, SeenOnBoarding = true };
+
+                var again = new SecurePreferences();
+                await again.WhenAnyValue(p => p.SeenOnBoarding).Where(seen => seen).FirstAsync().Timeout(TimeSpan.FromSeconds(5));
+
+                Assert.Equal("bewaard", again.AccessToken);
+                Assert.Equal(7, again.NextMessageOffset);
+            }
+            finally
+            {
+                FileSystem.AppDataDirectory = null;
+                Pririrex.Preferences.Preferences.Secure.SetString("accessToken_prod", null, false);
+            }
+        }
+
         [Theory]
         [InlineData("\"schedule_reminder\"", PreventionSubjectStepActionType.ScheduleReminder)]
         [InlineData("\"Schedule-Reminder\"", PreventionSubjectStepActionType.ScheduleReminder)]
@@ -126,6 +150,12 @@ namespace SelneNix.Tests
             var action = JsonConvert.DeserializeObject<PreventionSubjectAction>("{\"type\":" + json + "}", App.DefaultJsonSerializerSettings());
 
             Assert.Equal(expected, action.Type);
+        }
+
+        [Fact]
+        public void NullStaysNullForANullableEnum()
+        {
+            Assert.Null(JsonConvert.DeserializeObject<PreventionSubjectStepActionType?>("null", App.DefaultJsonSerializerSettings()));
         }
     }
 }
