@@ -42,7 +42,7 @@ namespace SelneNix
         /// Picks the first release whose distribution groups include this platform's group id.
         /// </summary>
         public IObservable<BasicReleaseDetails> GetLatestReleases() =>
-            Api.GetLatesReleases(apiToken)
+            Api.GetLatestReleases(apiToken)
                 .Select(releases => {
                     // First throws an InvalidOperationException through the observable when no
                     // release matches the group.

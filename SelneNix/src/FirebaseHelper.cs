@@ -22,7 +22,7 @@ namespace SelneNix
         public static void TrackThemeEvent(FirebaseEventName eventName, int subjectId) =>
             Service?.TrackEvent(eventName, "theme", subjectId.ToString());
 
-        public static void TrackThemeProgressionnEvent(FirebaseEventName eventName, int subjectId, double progress) =>
+        public static void TrackThemeProgressionEvent(FirebaseEventName eventName, int subjectId, double progress) =>
             Service?.TrackEventDouble(eventName, "theme", subjectId.ToString(), progress);
 
         public static void TrackStepEvent(FirebaseEventName eventName, int subjectId, int stepId) =>

@@ -16,6 +16,6 @@ namespace SelneNix
         IObservable<ReleaseDetails> GetLatestPublicRelease(string appSecret, string distributionGroupId);
 
         [Get("/apps/example-owner/example-app/recent_releases")]
-        IObservable<IList<BasicReleaseDetails>> GetLatesReleases([Header("X-API-Token")] string apiToken);
+        IObservable<IList<BasicReleaseDetails>> GetLatestReleases([Header("X-API-Token")] string apiToken);
     }
 }

@@ -25,10 +25,7 @@ namespace SelneNix
 
         System.IObservable<PreventionSubjectProgress> GetPreventionSubjectProgress(int preventionSubjectId);
 
-        /// <summary>
-        /// The parameter is named for a subject, but the API route takes a step id.
-        /// </summary>
-        System.IObservable<UserProfile> HandlePreventionSubjectStepAction(int preventionSubjectId, PostPreventionSubjectStepAction postData);
+        System.IObservable<UserProfile> HandlePreventionSubjectStepAction(int preventionStepId, PostPreventionSubjectStepAction postData);
 
         System.IObservable<List<Message>> GetMessages(long offset = 0);
 

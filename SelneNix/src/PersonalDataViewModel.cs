@@ -122,7 +122,7 @@ namespace SelneNix
                 vm => vm.EmailError,
                 vm => vm.NameError,
                 vm => vm.PostalCodeError,
-                (a, b, c) => string.IsNullOrEmpty(a) && string.IsNullOrEmpty(b) && string.IsNullOrEmpty(c))
+                (emailError, nameError, postalCodeError) => string.IsNullOrEmpty(emailError) && string.IsNullOrEmpty(nameError) && string.IsNullOrEmpty(postalCodeError))
                     .ToProperty(this, vm => vm.CanUpdate, initialValue: false);
 
             UpdateProfile = ReactiveCommand.CreateFromObservable(

@@ -97,12 +97,12 @@ namespace SelneNix
             // Setting key derived from the theme name, e.g. "Fire Safety" becomes
             // "banner_fire_safety"; only spaces are replaced, so other punctuation stays in the
             // key.
-            var isBannerEnabled = "banner_" + PreventionSubjectViewModel.PreventionSubject.Name.Replace(" ", "_").ToLower();
+            var bannerSetting = "banner_" + PreventionSubjectViewModel.PreventionSubject.Name.Replace(" ", "_").ToLower();
 
             // The banner shows by default when no per-theme setting exists under "banner", and is
             // always hidden when the overview was opened from a tool.
             if (!navigationFromTool)
-                ShowBanner = !remoteConfig.HasSetting("banner", isBannerEnabled) || remoteConfig.GetBoolSetting(isBannerEnabled);
+                ShowBanner = !remoteConfig.HasSetting("banner", bannerSetting) || remoteConfig.GetBoolSetting(bannerSetting);
             else
                 ShowBanner = false;
 
@@ -152,7 +152,7 @@ namespace SelneNix
                 this.WhenAnyValue(vm => vm.Progress.Progress)
                     .Subscribe(progress =>
                     {
-                        FirebaseHelper.TrackThemeProgressionnEvent(FirebaseEventName.ThemeProgressChanged, PreventionSubjectViewModel.PreventionSubject.Id, progress);
+                        FirebaseHelper.TrackThemeProgressionEvent(FirebaseEventName.ThemeProgressChanged, PreventionSubjectViewModel.PreventionSubject.Id, progress);
                     })
                 .DisposeWith(d);
             });

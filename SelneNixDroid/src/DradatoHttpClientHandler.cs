@@ -21,14 +21,14 @@ namespace SelneNix.Droid
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             /* Provide a common way to log the HttpRequest, and its response. */
-            var guid = request.GetHashCode();
+            var requestId = request.GetHashCode();
 
             var response = Observable.Return(request)
-                .Log(this, $"[{guid}] request")
+                .Log(this, $"[{requestId}] request")
                 .SelectMany(req => base.SendAsync(req, cancellationToken).ToObservable())
                 // A 401 answer is raised as the exception HandleNonSuccessStatusCode matches.
                 .Select(res => res.StatusCode == System.Net.HttpStatusCode.Unauthorized ? throw new HttpRequestException("401 (Unauthorized)") : res)
-                .Log(this, $"[{guid}] response")
+                .Log(this, $"[{requestId}] response")
                 .Catch<HttpResponseMessage, Exception>(exception =>
                 {
                     return HandleNonSuccessStatusCode(exception);

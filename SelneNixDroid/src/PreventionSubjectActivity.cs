@@ -113,7 +113,7 @@ namespace SelneNix.Droid
             if (PreventionSubjectStep == null)
                 ShowPreventionSubjectFragment(PreventionSubject, PreventionNavigationFromTool);
             else
-                ShowPreventionsSubjectStepFragment(PreventionSubject, PreventionSubjectStep, PreventionNavigationFromTool);
+                ShowPreventionSubjectStepFragment(PreventionSubject, PreventionSubjectStep, PreventionNavigationFromTool);
         }
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -125,7 +125,7 @@ namespace SelneNix.Droid
             if (PreventionSubjectStep == null)
                 ShowPreventionSubjectFragment(PreventionSubject, PreventionNavigationFromTool);
             else
-                ShowPreventionsSubjectStepFragment(PreventionSubject, PreventionSubjectStep, PreventionNavigationFromTool);
+                ShowPreventionSubjectStepFragment(PreventionSubject, PreventionSubjectStep, PreventionNavigationFromTool);
 
         }
 
@@ -166,7 +166,7 @@ namespace SelneNix.Droid
                             .CommitAllowingStateLoss();
         }
 
-        public void ShowPreventionsSubjectStepFragment(PreventionSubject preventionSubject, PreventionSubjectStep preventionSubjectStep,
+        public void ShowPreventionSubjectStepFragment(PreventionSubject preventionSubject, PreventionSubjectStep preventionSubjectStep,
             bool navigationFromTool = false)
         {
             // Reopening the screen with the step that is already visible does nothing, so repeated

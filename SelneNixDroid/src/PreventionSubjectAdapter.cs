@@ -46,8 +46,8 @@ namespace SelneNix.Droid
         {
             var viewHolder = holder as ThemePickerViewHolder;
             var viewModel = PreventionSubjectViewModels[position];
-            var child = viewModel.PreventionSubject;
-            var iconData = child.IconData;
+            var subject = viewModel.PreventionSubject;
+            var iconData = subject.IconData;
 
             // The circular background and remote image are only set when there is an icon URL.
             // Otherwise they stay cleared, so a reused holder shows no earlier subject's icon.
@@ -64,7 +64,7 @@ namespace SelneNix.Droid
                 }
             }
 
-            viewHolder.ThemeTextView.Text = child.Name;
+            viewHolder.ThemeTextView.Text = subject.Name;
 
             // The cast truncates, so a progress of 42.9 shows as 42.
             viewHolder.ProgressBar.Progress = (int) viewModel.PreventionSubjectProgress.Progress;

@@ -234,7 +234,7 @@ namespace SelneNix.Droid
             // Only a PreventionSubjectActivity host can show step details; any other host makes
             // this cast null and the call throws.
             var preventionSubjectActivity = Activity as PreventionSubjectActivity;
-            preventionSubjectActivity.ShowPreventionsSubjectStepFragment(preventionSubjectStepViewModel.PreventionSubject, preventionSubjectStepViewModel.PreventionSubjectStep, false);
+            preventionSubjectActivity.ShowPreventionSubjectStepFragment(preventionSubjectStepViewModel.PreventionSubject, preventionSubjectStepViewModel.PreventionSubjectStep, false);
         }
 
     }

@@ -103,7 +103,7 @@ namespace SelneNix.Droid
 
                 //PreventionTools
                 this.WhenAnyValue(f => f.ViewModel.PreventionToolViewModelList)
-                    .Where(banners => banners != null)
+                    .Where(tools => tools != null)
                     .Subscribe(PreventionToolAdapter.AddData).DisposeWith(d);
 
                 //BannerToolEnabled

@@ -56,7 +56,7 @@ namespace SelneNix.Droid
 
                 // The button's Enabled state follows CanUpdate on every change.
                 this.WhenAnyValue(v => v.ViewModel.CanUpdate)
-                    .Subscribe(fabEnabled => { UpdateProfileButton.Enabled = fabEnabled; })
+                    .Subscribe(canUpdate => { UpdateProfileButton.Enabled = canUpdate; })
                     .DisposeWith(d);
 
                 // Clicking the update button executes UpdateProfile.

@@ -69,7 +69,7 @@ namespace SelneNix.Droid
         IDisposable openPreventionSubjectStepDisposable;
         IDisposable openPreventionSubjectDisposable;
         IDisposable openToolDisposable;
-        IDisposable openProfileOverview;
+        IDisposable openProfileOverviewDisposable;
 
         public override void OnTerminate()
         {
@@ -137,9 +137,9 @@ namespace SelneNix.Droid
                     });
                 }
 
-                if (openProfileOverview == null)
+                if (openProfileOverviewDisposable == null)
                 {
-                    openProfileOverview = NavigationManager.Instance.OpenProfileOverview.RegisterHandler(_ =>
+                    openProfileOverviewDisposable = NavigationManager.Instance.OpenProfileOverview.RegisterHandler(_ =>
                     {
                         // NewTask is needed because StartActivity is called on the application
                         // context; ClearTask drops the back stack so MainActivity becomes the only
