@@ -68,7 +68,7 @@ namespace SelneNix
                 // value of the enum when falling back, so callers cannot tell it apart from a real
                 // zero.
                 if (FallbackToDefault)
-                    return (Enum)Activator.CreateInstance(objectType);
+                    return Activator.CreateInstance(objectType);
                 else
                     throw new JsonSerializationException(string.Format("Error converting value {0} to type '{1}'.", reader.Value, objectType));
             }

@@ -146,7 +146,7 @@ namespace SelneNix
                 // Dutch postcode form: four digits with no leading zero, an optional space, then
                 // two letters other than sa, sd or ss; input is lowercased first, so "1234 AB"
                 // matches.
-                string pattern = $"^[1-9][0-9]{{3}} ?(?!sa|sd|ss)[a-z]{{2}}$";
+                string pattern = @"^[1-9][0-9]{3} ?(?!sa|sd|ss)[a-z]{2}$";
                 if (Regex.Match(value.ToLower(), pattern).Success)
                 {
                     return true;

@@ -152,7 +152,7 @@ namespace SelneNix
                     else
                     {
                         // Same postcode rule as the notification screen; change both together.
-                        string pattern = $"^[1-9][0-9]{{3}} ?(?!sa|sd|ss)[a-z]{{2}}$";
+                        string pattern = @"^[1-9][0-9]{3} ?(?!sa|sd|ss)[a-z]{2}$";
                         if (Regex.Match(value.ToLower(), pattern).Success)
                         {
                             return "";

@@ -228,7 +228,7 @@ namespace SelneNix
 
         private void HandleUpdateProfileExceptions(Exception exception)
         {
-            this.Log().WarnException($"UpdateProfile", exception);
+            this.Log().WarnException("UpdateProfile", exception);
             // Every exception from the update shows this same required-fields message. The details
             // go only to the log.
             Dialogs.Instance.ShowError("Vul alle verplichte velden in.");

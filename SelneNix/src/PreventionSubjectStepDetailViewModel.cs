@@ -121,10 +121,10 @@ namespace SelneNix
                             break;
                     }
 
-                    // A result of -1 means the user confirmed; any other answer ends the sequence
-                    // empty, so no analytics event and no request follow.
+                    // AlertButtonPositive means the user confirmed; any other answer ends the
+                    // sequence empty, so no analytics event and no request follow.
                     return Dialogs.Instance.ShowConfirmAsync(title, message, remoteConfig.GetStringSetting(RemoteConfigKey.DialogYes), remoteConfig.GetStringSetting(RemoteConfigKey.DialogNo), false)
-                        .ToObservable().Where(res => res == -1)
+                        .ToObservable().Where(res => res == Dialogs.AlertButtonPositive)
                         .Do(_ => { FirebaseStepDetails(action.PreventionSubjectAction.Id); })
                         .SelectMany(_ => handlePreventionSubjectStepAction);
 

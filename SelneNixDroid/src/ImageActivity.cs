@@ -93,9 +93,9 @@ namespace SelneNix.Droid
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            // This menu item id is treated as back navigation and consumed. Other items go to the
+            // The home (up) item is treated as back navigation and consumed. Other items go to the
             // base handler.
-            if (item.ItemId == 16908332)
+            if (item.ItemId == Android.Resource.Id.Home)
             {
                 OnBackPressed();
                 return true;

@@ -104,9 +104,7 @@ namespace SelneNix.Droid
 
         public static OnBoardingConsentFragment NewInstance()
         {
-            var fragment = new OnBoardingConsentFragment();
-
-            return fragment;
+            return new OnBoardingConsentFragment();
         }
 
         /// <summary>

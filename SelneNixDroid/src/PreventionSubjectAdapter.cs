@@ -38,8 +38,7 @@ namespace SelneNix.Droid
                               .From(parent.Context)
                               .Inflate(Resource.Layout.item_home_theme, parent, false);
 
-            var vh = new ThemePickerViewHolder(view, OnClick);
-            return vh;
+            return new ThemePickerViewHolder(view, OnClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

@@ -36,8 +36,7 @@ namespace SelneNix.Droid
             var itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.preventionsubject_step_recyclerview_item, parent, false);
             // Holders get the position callback rather than the event, so subscribers attached
             // after creation still receive taps.
-            var viewHolder = new PreventionSubjectStepViewHolder(itemView, OnClick);
-            return viewHolder;
+            return new PreventionSubjectStepViewHolder(itemView, OnClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

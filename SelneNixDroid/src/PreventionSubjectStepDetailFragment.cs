@@ -145,7 +145,7 @@ namespace SelneNix.Droid
             // The step display and screen view are reported on every resume, including a return
             // from another screen, not just once per creation.
             FirebaseHelper.TrackStepEvent(FirebaseEventName.StepViewed, PreventionSubject.Id, PreventionSubjectStep.Id);
-            FirebaseHelper.TrackScreen(Screen.PreventionSubjectStep, $"{nameof(PreventionSubjectStepDetailFragment)}");
+            FirebaseHelper.TrackScreen(Screen.PreventionSubjectStep, nameof(PreventionSubjectStepDetailFragment));
         }
 
         public override void OnPause()

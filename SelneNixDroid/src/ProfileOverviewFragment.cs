@@ -61,8 +61,7 @@ namespace SelneNix.Droid
 
         public static ProfileOverviewFragment NewInstance()
         {
-            var fragment = new ProfileOverviewFragment();
-            return fragment;
+            return new ProfileOverviewFragment();
         }
 
         public override void OnCreate(Bundle savedInstanceState)

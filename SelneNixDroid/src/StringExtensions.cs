@@ -15,7 +15,7 @@ namespace SelneNix.Droid
 
             // API 24 and above take a mode flag, and legacy mode is chosen there. Older versions
             // only have the single-argument overload.
-            if ((int) Android.OS.Build.VERSION.SdkInt >= 24)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.N)
             {
                 spanned = Android.Text.Html.FromHtml(source, FromHtmlOptions.ModeLegacy);
             }
